@@ -1,0 +1,41 @@
+using System;
+using TaldeTec;
+using UnityEngine;
+
+[RequireComponent(typeof(AudioSource))]
+public class MusicSystem : MonoBehaviour
+{
+    public GameEvent playNote;
+    public AudioClip[] song;
+
+    AudioSource audioSource;
+    int songIndex;
+
+    void Awake()
+    {
+        audioSource = GetComponent<AudioSource>();
+        // Each raise plays the next clip in order and wraps to the first after the last; an empty
+        // song throws.
+        playNote.RegisterListener(new MethodEvent(() =>
+        {
+            audioSource.PlayOneShot(song[songIndex]);
+            songIndex++;
+            if (songIndex >= song.Length) songIndex = 0;
+        }));
+    }
+
+    /// <summary>
+    /// Adapts a lambda to the listener interface so no separate component is needed.
+    /// </summary>
+    class MethodEvent : IGameEventListener
+    {
+        readonly Action method;
+
+        public MethodEvent(Action method)
+        {
+            this.method = method;
+        }
+
+        public void OnEventRaised() => method();
+    }
+}

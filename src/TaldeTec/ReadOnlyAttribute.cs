@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace TaldeTec
+{
+    /// <summary>
+    /// Carries no data; marking a field with it is the whole signal.
+    /// </summary>
+    public class ReadOnlyAttribute : PropertyAttribute
+    {
+        public ReadOnlyAttribute()
+        {
+
+        }
+    }
+}
