@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Rendering;
 using UnityEngine.Tilemaps;
 using System.Collections.Generic;
 using TaldeTec;
@@ -47,7 +46,7 @@ public class SlimeTile : RuleTile, IWorldTile
     public EntityCollision GetEntityCollision(Vector2Int tilePos) {
 	   // Buds block movement. Mature slime lets the player pass, and PlayerCollide then kills the
 	   // player.
-	   return this.isBud ? EntityCollision.BLOCK : EntityCollision.PASS;
+	   return this.isBud ? EntityCollision.SOLID : EntityCollision.OPEN;
 	}
     public SlimeCollision GetSlimeCollision(Vector2Int tilePos) {
 	   return SlimeCollision.BLOCKING;
