@@ -88,7 +88,7 @@ public class Scene
         entityController.saveEvent = saveEvent;
         entityController.resetEvent = resetEvent;
         entityController.tickEvent = tickEvent;
-        entityController.animatedTiles = new EntityController.TickAnimation[0];
+        entityController.animatedTiles = new[] { new EntityController.TickAnimation { tile = tiles['~'] } };
 
         GameObject hero = Inactive("Hero", scene);
         int start = rows.Select((row, index) => row.Contains('@') ? index : -1).Max();
@@ -204,9 +204,13 @@ public class Scene
     /// </summary>
     void MakeTiles()
     {
-        tiles['#'] = World("wall", EntityCollision.SOLID, SlimeCollision.BLOCKING, TileMaterial.NORMAL);
-        tiles['.'] = World("floor", EntityCollision.OPEN, SlimeCollision.FILLABLE, TileMaterial.NORMAL);
-        tiles['~'] = World("water", EntityCollision.OPEN, SlimeCollision.FILLABLE, TileMaterial.WATER);
+        tiles['#'] = World<WorldTile>("wall", EntityCollision.SOLID, SlimeCollision.BLOCKING, TileMaterial.NORMAL);
+        tiles['.'] = World<WorldTile>("floor", EntityCollision.OPEN, SlimeCollision.FILLABLE, TileMaterial.NORMAL);
+        TickAnimatedTile water = World<TickAnimatedTile>("water", EntityCollision.OPEN, SlimeCollision.FILLABLE, TileMaterial.WATER);
+        water.frames = new[] { water.sprite, Blank("water1"), Blank("water2") };
+        water.frameTime = 0.1f;
+        water.tilemap = terrainMap;
+        tiles['~'] = water;
         SlimeColor[] colors = { SlimeColor.BLUE, SlimeColor.GREEN, SlimeColor.RED };
         Gradient[] gradients = { blue, green, red };
         for (int i = 0; i < 3; i++)
@@ -236,9 +240,9 @@ public class Scene
         }
     }
 
-    WorldTile World(string name, EntityCollision entity, SlimeCollision slime, TileMaterial material)
+    T World<T>(string name, EntityCollision entity, SlimeCollision slime, TileMaterial material) where T : WorldTile, new()
     {
-        WorldTile tile = Asset<WorldTile>(name);
+        T tile = Asset<T>(name);
         tile.sprite = Blank(name);
         tile.entityCollision = entity;
         tile.slimeCollision = slime;

@@ -198,6 +198,11 @@ public class PlayerController : MonoBehaviour
                 keyPress = KeyType.DOWN;
                 keyCooldown = KEY_COOLDOWN;
             }
+            else if (Input.GetButton("Reset"))
+            {
+                keyPress = KeyType.RESET;
+                keyCooldown = KEY_COOLDOWN;
+            }
         }
 
         // A key press stays buffered for KEY_COOLDOWN seconds, so a tap made during a move
@@ -224,8 +229,6 @@ public class PlayerController : MonoBehaviour
             bool move = false;
             switch(keyPress)
             {
-                // Nothing in this class sets RESET, so this branch only runs if keyPress is given
-                // that value from somewhere else.
                 case KeyType.RESET:
                     resetEvent.Raise();
                     playerPos = savePos;

@@ -57,9 +57,8 @@ public class SlimeTile : RuleTile, IWorldTile
     public void InitTile(Tilemap tilemap, Vector2Int tilePos) {
 	   if(!isBud) {
 	       int index = GetIndex(tilePos);
-	       // Cells with a zero index, or with x or y at zero, get no counter; their slime never
-	       // buds or saves state.
-	       if(index > 0) {
+	       // Cells with x or y at zero get no counter; their slime never buds or saves state.
+	       if(index >= 0) {
 	           budCounters[index] = new FourWayCounter() {
                    top = clockCycle,
                    left = clockCycle,
@@ -71,19 +70,19 @@ public class SlimeTile : RuleTile, IWorldTile
 	}
     public void SaveTile(Tilemap tilemap, Vector2Int tilePos) {
 	    int index = GetIndex(tilePos);
-	    if(index > 0) {
+	    if(index >= 0) {
 		    budSave[index] = budCounters[index];
 	    }
 	}
 	public void ResetTile(Tilemap tilemap, Vector2Int tilePos) {
 	    int index = GetIndex(tilePos);
-	    if(index > 0) {
+	    if(index >= 0) {
 		    budCounters[index] = budSave[index];
 	    }
 	}
     public void TickTile(Tilemap tilemap, Vector2Int tilePos, int updatePass) {
 	    int index = GetIndex(tilePos);
-	    if(index > 0) {
+	    if(index >= 0) {
     	    // Buds mature on the grow pass and mature slime sprouts on the bud pass, so a bud made
     	    // this tick is not matured in the same pass unless the passes run in that order.
     	    if(this.isBud && updatePass == EntityController.SLIME_GROW_PASS) {
@@ -230,7 +229,7 @@ public class SlimeTile : RuleTile, IWorldTile
             if(!adj.CheckSupport(tilemap, tilePos + TOP)) {
                 tilemap.SetTile(Vec2To3(tilePos + TOP), null);
                 adj.playDeathSound.Raise();
-                ParticleController.Emit(tilePos, 10, particleColors);
+                ParticleController.Emit(tilePos + TOP, 10, particleColors);
             }
         }
         adj = tilemap.GetTile(Vec2To3(tilePos + LEFT)) as SlimeTile;
@@ -238,7 +237,7 @@ public class SlimeTile : RuleTile, IWorldTile
             if(!adj.CheckSupport(tilemap, tilePos + LEFT)) {
                 tilemap.SetTile(Vec2To3(tilePos + LEFT), null);
                 adj.playDeathSound.Raise();
-                ParticleController.Emit(tilePos, 10, particleColors);
+                ParticleController.Emit(tilePos + LEFT, 10, particleColors);
             }
         }
         adj = tilemap.GetTile(Vec2To3(tilePos + RIGHT)) as SlimeTile;
@@ -246,7 +245,7 @@ public class SlimeTile : RuleTile, IWorldTile
             if(!adj.CheckSupport(tilemap, tilePos + RIGHT)) {
                 tilemap.SetTile(Vec2To3(tilePos + RIGHT), null);
                 adj.playDeathSound.Raise();
-                ParticleController.Emit(tilePos, 10, particleColors);
+                ParticleController.Emit(tilePos + RIGHT, 10, particleColors);
             }
         }
         adj = tilemap.GetTile(Vec2To3(tilePos + BOTTOM)) as SlimeTile;
@@ -254,7 +253,7 @@ public class SlimeTile : RuleTile, IWorldTile
             if(!adj.CheckSupport(tilemap, tilePos + BOTTOM)) {
                 tilemap.SetTile(Vec2To3(tilePos + BOTTOM), null);
                 adj.playDeathSound.Raise();
-                ParticleController.Emit(tilePos, 10, particleColors);
+                ParticleController.Emit(tilePos + BOTTOM, 10, particleColors);
             }
         }
     }

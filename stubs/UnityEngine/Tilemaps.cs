@@ -88,5 +88,11 @@ namespace UnityEngine.Tilemaps
             if (data.sprite == null) sprites.Remove(position);
             else sprites[position] = data.sprite;
         }
+
+        public void RefreshAllTiles()
+        {
+            foreach (Vector3Int position in tiles.Keys.ToArray())
+                RefreshTile(position);
+        }
     }
 }
