@@ -18,9 +18,10 @@ public class Scene
     public const int ROOM_WIDTH = 16, ROOM_HEIGHT = 9;
     public const float FRAME = 1f / 60;
     /// <summary>
-    /// Frames a pressed button runs for: 3 s of game time, enough for a whole death.
+    /// Frames a pressed button runs for: 3.5 s of game time, enough for a whole death, which
+    /// starts only once the 0.25 s step ends and then takes 2.8 s.
     /// </summary>
-    public const int STEP_FRAMES = 180;
+    public const int STEP_FRAMES = 210;
 
     public readonly IntVariable screenX = Asset<IntVariable>("screenX"), screenY = Asset<IntVariable>("screenY");
     public readonly IntVariable screenWidth = Asset<IntVariable>("screenWidth"), screenHeight = Asset<IntVariable>("screenHeight");
@@ -324,7 +325,7 @@ public class Scene
     }
 
     /// <summary>
-    /// Holds the button for one frame, then runs frames until 3 s of game time have passed.
+    /// Holds the button for one frame, then runs frames until 3.5 s of game time have passed.
     /// </summary>
     public void Press(string button)
     {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TaldeTec;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,5 +43,61 @@ public class TaldeTecTests
         gameEvent.Raise();
 
         Assert.Equal(new List<string> { "first", "second" }, log);
+    }
+    [Fact]
+    public void GameEventToUnityEventForwardsOnlyWhileEnabled()
+    {
+        Engine.Reset();
+        GameEvent gameEvent = new GameEvent();
+        int calls = 0;
+        GameObject gameObject = new GameObject("forward");
+        gameObject.SetActive(false);
+        GameEventToUnityEvent forward = gameObject.AddComponent<GameEventToUnityEvent>();
+        forward.gameEvent = gameEvent;
+        forward.response = new UnityEvent();
+        forward.response.AddListener(() => calls++);
+        gameObject.SetActive(true);
+        gameEvent.Raise();
+        forward.enabled = false;
+        gameEvent.Raise();
+        Assert.Equal(1, calls);
+    }
+
+    [Fact]
+    public void AssetReferenceReadsAndWritesItsConstantOrItsVariable()
+    {
+        IntReference constant = new IntReference { constantValue = 3 };
+        constant.SetValue(4);
+        Assert.Equal(4, (int)constant);
+
+        IntVariable variable = 5;
+        IntReference shared = new IntReference { useConstant = false, variable = variable };
+        Assert.Equal(5, shared.value);
+        shared.SetValue(6);
+        Assert.Equal(6, variable.value);
+    }
+
+    class Probe : Singleton
+    {
+        public static GameObject instance;
+
+        protected override void SetInstance(GameObject gameObject)
+        {
+            instance = gameObject;
+        }
+    }
+
+    [Fact]
+    public void SingletonPrefabIsInstantiatedBeforeTheSceneKeepingItsName()
+    {
+        Engine.Reset();
+        GameObject prefab = new GameObject("Audio");
+        prefab.SetActive(false);
+        prefab.AddComponent<Probe>();
+        Resources.Add("Singletons/", prefab);
+        Engine.Start(typeof(Singleton).Assembly);
+        Assert.NotSame(prefab, Probe.instance);
+        Assert.Equal("Audio", Probe.instance.name);
+        Assert.True(Probe.instance.activeSelf);
     }
 }
