@@ -15,11 +15,24 @@ namespace TaldeTec
             for (float time = 0; time < seconds; time += Time.deltaTime)
             {
                 float t = ease == null ? time / seconds : ease(time / seconds);
-                setter((T)((dynamic)from + ((dynamic)to - (dynamic)from) * t));
+                setter(Lerp(from, to, t));
                 yield return null;
             }
             setter(to);
             onDone?.Invoke();
+        }
+
+        /// <summary>
+        /// The value a fraction t of the way, for the types tweened here: Vector3 and float.
+        /// </summary>
+        private static T Lerp<T>(T from, T to, float t)
+        {
+            if (from is Vector3 start && to is Vector3 end)
+            {
+                return (T)(object)(start + (end - start) * t);
+            }
+            float a = (float)(object)from, b = (float)(object)to;
+            return (T)(object)(a + (b - a) * t);
         }
 
         public static IEnumerator UIFade(CanvasGroup group, float from, float to, float seconds, Func<float, float> ease)
