@@ -267,21 +267,21 @@ public class SlimeTile : RuleTile, IWorldTile
     }
     private void ResetAdjacentBudding(Tilemap tilemap, Vector2Int tilePos) {
         SlimeTile adj = tilemap.GetTile(Vec2To3(tilePos + LEFT)) as SlimeTile;
-        if(adj != null && !adj.isBud) {
+        if(adj != null && !adj.isBud && GetIndex(tilePos + LEFT) >= 0) {
             // Each neighbour's side facing this cell is reset to that neighbour's own clockCycle,
-            // not this tile's.
+            // not this tile's. A neighbour that GetIndex can't index has no counter to reset.
             budCounters[GetIndex(tilePos + LEFT)].right = adj.clockCycle;
         }
         adj = tilemap.GetTile(Vec2To3(tilePos + RIGHT)) as SlimeTile;
-        if(adj != null && !adj.isBud) {
+        if(adj != null && !adj.isBud && GetIndex(tilePos + RIGHT) >= 0) {
             budCounters[GetIndex(tilePos + RIGHT)].left = adj.clockCycle;
         }
         adj = tilemap.GetTile(Vec2To3(tilePos + BOTTOM)) as SlimeTile;
-        if(adj != null && !adj.isBud) {
+        if(adj != null && !adj.isBud && GetIndex(tilePos + BOTTOM) >= 0) {
             budCounters[GetIndex(tilePos + BOTTOM)].top = adj.clockCycle;
         }
         adj = tilemap.GetTile(Vec2To3(tilePos + TOP)) as SlimeTile;
-        if(adj != null && !adj.isBud) {
+        if(adj != null && !adj.isBud && GetIndex(tilePos + TOP) >= 0) {
             budCounters[GetIndex(tilePos + TOP)].bottom = adj.clockCycle;
         }
     }

@@ -26,6 +26,10 @@ public class TileTests
         s.Press("Right");
         Assert.Equal('B', s.At(14, 2));
         Assert.Equal('B', s.At(15, 3));
+
+        s = Play.Level("#####", "Bb@.#", "#####");
+        s.Press("Right");
+        Assert.Equal('B', s.At(1, 1));
     }
 
     [Fact]
