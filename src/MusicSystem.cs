@@ -10,18 +10,27 @@ public class MusicSystem : MonoBehaviour
 
     AudioSource audioSource;
     int songIndex;
+    IGameEventListener noteListener;
 
     void Awake()
     {
         audioSource = GetComponent<AudioSource>();
         // Each raise plays the next clip in order and wraps to the first after the last; an empty
         // song throws.
-        playNote.RegisterListener(new MethodEvent(() =>
+        playNote.RegisterListener(noteListener = new MethodEvent(() =>
         {
             audioSource.PlayOneShot(song[songIndex]);
             songIndex++;
             if (songIndex >= song.Length) songIndex = 0;
         }));
+    }
+
+    /// <summary>
+    /// The event asset outlives this object, so the listener is taken off it here.
+    /// </summary>
+    void OnDestroy()
+    {
+        playNote.UnregisterListener(noteListener);
     }
 
     /// <summary>

@@ -10,6 +10,9 @@ public class ViewTests
         for (int i = 0; i < 4; i++)
             s.playSong.Raise();
         Assert.Equal(new[] { "do", "mi", "sol", "do" }, AudioSource.played);
+        Engine.Reset();
+        s.playSong.Raise();
+        Assert.Empty(AudioSource.played);
     }
 
     [Fact]

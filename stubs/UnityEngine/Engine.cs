@@ -57,10 +57,16 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Forgets the scene, the input, the resources and what was played, for a new scene.
+        /// Unloads the scene, its behaviours getting OnDisable and OnDestroy as in the engine, and
+        /// forgets the input, the resources and what was played, for a new scene.
         /// </summary>
         public static void Reset()
         {
+            foreach (MonoBehaviour behaviour in behaviours.ToArray())
+            {
+                if (behaviour.isActiveAndEnabled) Send(behaviour, "OnDisable");
+                if (behaviour.awoken) Send(behaviour, "OnDestroy");
+            }
             behaviours.Clear();
             coroutines.Clear();
             Input.held.Clear();
